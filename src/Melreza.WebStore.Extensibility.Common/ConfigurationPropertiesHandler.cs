@@ -40,7 +40,7 @@ namespace Melreza.WebStore.Extensibility.Common
             XmlElement inputXmlElement = inputXmlDocument.CreateElement(GetType().Name);
             inputXmlElement.InnerXml = xmlFragment;
 
-            foreach (XmlNode node in inputXmlElement.ChildNodes)
+            foreach (XmlNode node in inputXmlElement.SelectNodes("*"))
             {
                 _flavorProperties.Add(node.Name, node.InnerXml);
             }
@@ -62,7 +62,7 @@ namespace Melreza.WebStore.Extensibility.Common
 
             using (StringWriter writer = new StringWriter())
             {
-                XmlWriterSettings settings = new XmlWriterSettings { Indent = true, OmitXmlDeclaration = true };
+                XmlWriterSettings settings = new XmlWriterSettings { Indent = true, OmitXmlDeclaration = true, ConformanceLevel = ConformanceLevel.Fragment };
                 using (XmlWriter xmlWriter = XmlWriter.Create(writer, settings))
                 {
                     outputXmlElement.WriteContentTo(xmlWriter);
